@@ -48,9 +48,9 @@ namespace ExtendedSecurityFootageWindow
             // Captures at or after midnight, including any stamped slightly ahead, all count as
             // today.
             if (hoursBefore <= 0f) return 0;
-            // Example: 23:00 last night is 1 hour before midnight, floor(1/24)+1 = 1; 25 hours
-            // before is floor(25/24)+1 = 2.
-            return (int)Math.Floor((double)(hoursBefore / HoursPerDay)) + 1;
+            // Example: 23:00 last night is 1 hour before midnight, ceil(1/24) = 1; 00:00 yesterday
+            // is ceil(24/24) = 1; 25 hours before is ceil(25/24) = 2.
+            return (int)Math.Ceiling((double)(hoursBefore / HoursPerDay));
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using BepInEx.Core.Logging.Interpolation;
 using HarmonyLib;
 using ExtendedSecurityFootageWindow;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Il2CppInterop.Runtime;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using ExtendedSecurityFootageWindow;
 
 namespace ExtendedSecurityFootageWindow;
