@@ -180,7 +180,7 @@ internal static class DayButtonRow
     /// Writes each button's day onto it and marks the day being shown.
     /// </summary>
     /// <remarks>
-    /// Names are worked out once per midnight rather than per tick.
+    /// Names are worked out again only after the captures were counted again or midnight passed.
     /// </remarks>
     internal static void UpdateLabels(SurveillanceState state)
     {
@@ -295,6 +295,13 @@ internal static class DayButtonRow
 
     private static void ReleaseButtons(SurveillanceState state)
     {
+        // Each label gets its authored style back first, so a rebuild never reads the highlight
+        // as authored, nor copies it onto a new button.
+        for (var i = 0; i < state.DayButtons.Count; i++)
+        {
+            var label = state.DayButtons[i].Label;
+            if (label != null) SetStyle(label, state.DayButtons[i].AuthoredStyle);
+        }
         // The registry lets go of the clicks before the records are dropped.
         SurveillanceRegistry.ForgetButtons(state);
         state.DayButtons.Clear();

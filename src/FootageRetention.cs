@@ -17,8 +17,8 @@ namespace ExtendedSecurityFootageWindow
         private const float TickSeconds = 5f;
 
         /// <summary>
-        /// Caps how many times the fields are rewritten before the retention upkeep stops for the
-        /// session.
+        /// Caps how many times in a row the fields are rewritten, with no check finding them kept in
+        /// between, before the retention upkeep stops for the session.
         /// </summary>
         private const int MaxWriteAttempts = 20;
 
@@ -97,14 +97,14 @@ namespace ExtendedSecurityFootageWindow
 
             if (timeSet && memorySet)
             {
-                // Logs and resets the attempt counter only when the applied values change, not on
-                // every matching check.
+                // The values held since the last write, so the attempt counter starts again.
+                _writeAttempts = 0;
+                // Logs only when the applied values change, not on every matching check.
                 if (!_applied || _appliedMaxTime != wantedMaxTime || _appliedMemory != wantedMemory)
                 {
                     _applied = true;
                     _appliedMaxTime = wantedMaxTime;
                     _appliedMemory = wantedMemory;
-                    _writeAttempts = 0;
                     Plugin.Logger.LogInfo(
                         $"[{Plugin.PLUGIN_GUID}] Camera retention now {days} day(s): " +
                         $"cameraCaptureMaxTime={wantedMaxTime} (vanilla {_vanillaMaxTime}) " +

@@ -19,6 +19,9 @@ namespace ExtendedSecurityFootageWindow
                 SurveillanceState state = SurveillanceRegistry.Get(__instance);
                 if (state == null) return;
                 SurveillanceTimeline.KeepInStep(__instance, state);
+                // Counted again every frame, so a capture the camera records while the window is
+                // open, or a midnight passing, reaches the day names.
+                SurveillanceTimeline.RefreshDayAvailability(__instance, state);
                 SurveillanceTimeline.UpdateChrome(__instance, state);
             }
             catch (Exception ex)

@@ -61,6 +61,12 @@ internal sealed class SurveillanceState
     /// </summary>
     internal float MidnightAtRebuild = float.NaN;
 
+    /// <summary>
+    /// The game's own timeline coverage while an older day shows all 24 hours; NaN when today has
+    /// it.
+    /// </summary>
+    internal float GameCoverage = float.NaN;
+
     /// <summary>The captures placed by the last rebuild.</summary>
     internal readonly List<SceneRecorder.SceneCapture> DayCaptures = new();
 

@@ -254,8 +254,15 @@ internal static class SurveillanceTimeline
         // An older day shows all 24 hours.
         if (state.DayOffset > 0)
         {
-            // Today keeps whatever coverage the game set; this only widens it for older days.
+            // The coverage the game set is kept, so today gets it back; this only widens it for
+            // older days.
+            if (float.IsNaN(state.GameCoverage)) state.GameCoverage = app.timelineCovers;
             app.timelineCovers = FullDayCoverage;
+        }
+        else if (!float.IsNaN(state.GameCoverage))
+        {
+            app.timelineCovers = state.GameCoverage;
+            state.GameCoverage = float.NaN;
         }
 
         // 0 is today.

@@ -49,6 +49,9 @@ public class JobTests : PluginTest
         Tick(5f);
         Assert.Equal((72f, 500), (controls.cameraCaptureMaxTime, controls.cameraCaptureMemory));
         Tick(5f);
+        // Reverts the game makes now and then, each write kept until the next check, never run out.
+        for (int i = 0; i < 25; i++) { Revert(); Tick(5f); Tick(5f); }
+        Assert.Equal(500, controls.cameraCaptureMemory);
 
         int writes = 0;
         string log = LogOf(() =>
@@ -84,8 +87,13 @@ public class JobTests : PluginTest
     [Fact]
     public void Camera_counts_captures_per_day_and_keeps_an_older_day_chosen()
     {
-        Do("time 60", "capture 30 55", "open", "camera");
-        Assert.Equal(new[] { "TUE", "WED", "---" }, Enumerable.Range(0, 3).Select(i => Label(i).text));
+        string[] Labels() => Enumerable.Range(0, 3).Select(i => Label(i).text).ToArray();
+        Do("time 60", "capture 30", "open", "camera");
+        Assert.Equal(new[] { "TUE", "---", "---" }, Labels());
+        // Today's first capture, recorded while the window is open, names today on the next frame.
+        Do("capture 55");
+        W.App.Update();
+        Assert.Equal(new[] { "TUE", "WED", "---" }, Labels());
 
         Do("click 0");
         var other = new Interactable();
