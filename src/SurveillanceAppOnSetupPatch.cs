@@ -24,7 +24,7 @@ namespace ExtendedSecurityFootageWindow
                 // once.
                 SurveillanceTimeline.UpdateChrome(__instance, state);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Plugin.Logger.LogError($"[{Plugin.PLUGIN_GUID}] Setting up the surveillance app failed: {ex}");
             }

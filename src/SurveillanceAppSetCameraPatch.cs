@@ -21,7 +21,7 @@ namespace ExtendedSecurityFootageWindow
                 if (state == null) return;
                 SurveillanceTimeline.OnCameraSelected(__instance, state);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 Plugin.Logger.LogError(
                     $"[{Plugin.PLUGIN_GUID}] Filling the timeline for the selected " +

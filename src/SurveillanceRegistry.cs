@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Il2CppInterop.Runtime.InteropTypes;
 using UnityEngine;
-using ExtendedSecurityFootageWindow;
 
 namespace ExtendedSecurityFootageWindow;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Il2CppInterop.Runtime;
 using TMPro;
 using UnityEngine;
-using ExtendedSecurityFootageWindow;
 
 namespace ExtendedSecurityFootageWindow;
 
@@ -136,7 +134,7 @@ internal static class SurveillanceTimeline
             : new int[count];
         // Cleared before the early returns, so with no camera or no midnight every day reads zero
         // rather than stale counts.
-        System.Array.Clear(state.CapturesPerDay, 0, count);
+        Array.Clear(state.CapturesPerDay, 0, count);
         state.NamesKnown = false;
 
         Interactable camera = app.selectedCamera;
