@@ -15,8 +15,7 @@ namespace ExtendedSecurityFootageWindow
             {
                 // Only buttons registered as day buttons return an action; other components get
                 // null and are ignored.
-                Action action = SurveillanceRegistry.ActionForButton(__instance);
-                if (action != null) action.Invoke();
+                SurveillanceRegistry.ActionForButton(__instance)?.Invoke();
             }
             catch (Exception ex)
             {

@@ -428,8 +428,7 @@ internal static class DayButtonRow
             // Auto sizing is switched on with the authored size as its ceiling.
             if (!label.enableAutoSizing)
             {
-                var authored = label.fontSize;
-                label.fontSizeMax   = authored;
+                label.fontSizeMax   = label.fontSize;
                 label.fontSizeMin   = 1f;
                 label.enableAutoSizing = true;
             }

@@ -49,7 +49,7 @@ namespace ExtendedSecurityFootageWindow
             if (hoursBefore <= 0f) return 0;
             // Example: 23:00 last night is 1 hour before midnight, ceil(1/24) = 1; 00:00 yesterday
             // is ceil(24/24) = 1; 25 hours before is ceil(25/24) = 2.
-            return (int)Math.Ceiling((double)(hoursBefore / HoursPerDay));
+            return (int)Math.Ceiling(hoursBefore / HoursPerDay);
         }
 
         /// <summary>

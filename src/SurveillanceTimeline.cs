@@ -469,8 +469,7 @@ internal static class SurveillanceTimeline
         }
 
         // Skipping an unchanged write avoids making TextMeshPro rebuild its mesh for nothing.
-        string current = ReadLabel(label);
-        if (current == text)
+        if (ReadLabel(label) == text)
         {
             return true;
         }
