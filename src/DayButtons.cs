@@ -212,7 +212,7 @@ internal static class DayButtonRow
 
         // More than two buttons counts as many; it sets both the short empty marker and the
         // three-letter names.
-        var many = state.DayButtons.Count > MaxColumns - 1;
+        var many = state.DayButtons.Count > AbbreviateAbove;
         for (var i = 0; i < state.DayButtons.Count; i++)
         {
             var button = state.DayButtons[i];
@@ -262,7 +262,7 @@ internal static class DayButtonRow
 
         // Past two days names are always abbreviated, so the width a label needs is three
         // characters at 0.55 of the text height each, 1.65 heights.
-        var longest = days > MaxColumns - 1 ? AbbreviatedLength : LongestName;
+        var longest = days > AbbreviateAbove ? AbbreviatedLength : LongestName;
         var aspect  = longest * CharacterAspect;
 
         // No taller than one of the game's own two buttons.

@@ -125,17 +125,17 @@ namespace ExtendedSecurityFootageWindow
             // Adding a full day before the modulo keeps the result in 0..24 when the capture's
             // clock is later than now because midnight passed in between.
             float hoursSinceCapture = (decimalClock - captureClock + HoursPerDay) % HoursPerDay;
-            float elapsedSincePickup = gameTime - captureT;
+            float elapsedSinceCapture = gameTime - captureT;
             // Below 0.01 on either side the ratio would divide by near zero, so no ratio is
             // printed.
-            string verdict = hoursSinceCapture > 0.01f && elapsedSincePickup > 0.01f
-                ? (elapsedSincePickup / hoursSinceCapture).ToString("0.###")
+            string impliedUnitsPerHour = hoursSinceCapture > 0.01f && elapsedSinceCapture > 0.01f
+                ? (elapsedSinceCapture / hoursSinceCapture).ToString("0.###")
                 : "n/a (capture is from this instant)";
             Plugin.Logger.LogInfo(
                 $"[{Plugin.PLUGIN_GUID}] Time units: gameTime={gameTime:0.###} " +
                 $"decimalClock={decimalClock:0.###} | newest capture t={captureT:0.###} " +
                 $"clock={captureClock:0.###} | gameTime-t={gameTime - captureT:0.###} " +
-                $"impliedUnitsPerHour={verdict} (expected 1)");
+                $"impliedUnitsPerHour={impliedUnitsPerHour} (expected 1)");
         }
 
         private static readonly string[] WeekdayNames =

@@ -7,10 +7,10 @@ namespace ExtendedSecurityFootageWindow
     /// <summary>
     /// BepInEx entry point for Extended Security Footage Window.
     /// </summary>
-    [BepInPlugin(PLUGIN_GUID, "Extended Security Footage Window", "1.0.1")]
+    [BepInPlugin(PLUGIN_GUID, PluginInfo.Name, PluginInfo.Version)]
     public class Plugin : BasePlugin
     {
-        public const string PLUGIN_GUID = "ZalteTra.ExtendedSecurityFootageWindow";
+        public const string PLUGIN_GUID = PluginInfo.Guid;
 
         internal static BepInEx.Logging.ManualLogSource Logger;
 
