@@ -44,12 +44,12 @@ internal sealed class SurveillanceState
     internal int BuiltForDays = -1;
 
     /// <summary>
-    /// Reset to false on each availability refresh; nothing shown sets it back to true.
+    /// Set once the day buttons are named; reset to false on each availability refresh and rebuild.
     /// </summary>
     internal bool NamesKnown;
 
     /// <summary>
-    /// Kept alongside NamesKnown; not written by the shown code.
+    /// The midnight the day buttons were named for, so the names are worked out again after it.
     /// </summary>
     internal float NamesForMidnight;
 
